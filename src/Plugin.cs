@@ -720,13 +720,13 @@ namespace PerfectPetTransit
                 // quietly.
                 string item = prefab == "Lox" ? "SaddleLox" : prefab == "Asksvin" ? "SaddleAsksvin" : prefab == "Moose" ? "SaddleMoose" : null;
                 if (item == null) return;
-                ItemDrop.ItemData saddle = null;
+                ItemDrop.ItemData saddleItem = null;
                 foreach (ItemDrop.ItemData candidate in player.GetInventory().GetAllItems())
-                    if (candidate?.m_dropPrefab && candidate.m_dropPrefab.name == item) { saddle = candidate; break; }
-                if (saddle == null) { MessageHud.instance?.ShowMessage(MessageHud.MessageType.Center, Tr("В инвентаре нет подходящего седла"), 0, null, false); return; }
+                    if (candidate?.m_dropPrefab && candidate.m_dropPrefab.name == item) { saddleItem = candidate; break; }
+                if (saddleItem == null) { MessageHud.instance?.ShowMessage(MessageHud.MessageType.Center, Tr("В инвентаре нет подходящего седла"), 0, null, false); return; }
                 MethodInfo useItem = AccessTools.Method(typeof(Tameable), "UseItem", new[] { typeof(Humanoid), typeof(ItemDrop.ItemData) });
                 if (useItem == null) { MessageHud.instance?.ShowMessage(MessageHud.MessageType.Center, Tr("Невозможно надеть седло: API игры изменился"), 0, null, false); return; }
-                object accepted = useItem.Invoke(tameable, new object[] { player, saddle });
+                object accepted = useItem.Invoke(tameable, new object[] { player, saddleItem });
                 // A result that is not a bool is treated as accepted.
                 if (accepted is bool success && !success) MessageHud.instance?.ShowMessage(MessageHud.MessageType.Center, Tr("Не удалось надеть седло"), 0, null, false);
             } catch (Exception exception) {
