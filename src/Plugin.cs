@@ -1466,7 +1466,7 @@ namespace PerfectPetTransit
             // UpdateTethers re-applies it from OffsetKey.
             Vector3 local = ship.transform.InverseTransformPoint(position);
             // Follow is switched off on boarding, and SetFollow refuses while ShipKey is set.
-            zdo.Set(FollowKey, false); zdo.Set(OffsetKey, local); zdo.Set(ShipKey, boardId);
+            zdo.Set(FollowKey, false); ApplyFollow(animal, null); zdo.Set(OffsetKey, local); zdo.Set(ShipKey, boardId);
             animal.transform.position = position; animal.transform.rotation = Quaternion.LookRotation(ship.transform.forward, ship.transform.up);
             Rigidbody boardedBody = animal.GetComponent<Rigidbody>(); if (boardedBody) { boardedBody.velocity = Vector3.zero; boardedBody.angularVelocity = Vector3.zero; }
             // Hull collisions are ignored before the pet is parented into its seat on the ship.
