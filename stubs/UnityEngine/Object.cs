@@ -118,14 +118,15 @@ namespace UnityEngine
     {
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal MonoBehaviour Owner;
+        internal int StartFrame;
     }
 
     public class MonoBehaviour : Behaviour
     {
-        /// <summary>Runs the routine at once up to its first yield; FrameRunner resumes it each frame.</summary>
+        /// <summary>Runs the routine at once up to its first yield; FrameRunner resumes it from the next frame on.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            var coroutine = new Coroutine { Owner = this };
+            var coroutine = new Coroutine { Owner = this, StartFrame = Time.frameCount };
             coroutine.Stack.Push(routine);
             if (FrameRunner.Resume(coroutine)) FrameRunner.Routines.Add(coroutine);
             return coroutine;
@@ -177,7 +178,7 @@ namespace UnityEngine
             Input = input ?? new FrameInput();
             foreach (MonoBehaviour behaviour in Active()) Send(behaviour, "Update");
             foreach (Coroutine routine in Routines.ToArray())
-                if (routine.Owner && routine.Owner.isActiveAndEnabled && Routines.Contains(routine) && !Resume(routine)) Routines.Remove(routine);
+                if (routine.StartFrame < Time.frameCount && routine.Owner && routine.Owner.isActiveAndEnabled && Routines.Contains(routine) && !Resume(routine)) Routines.Remove(routine);
             foreach (MonoBehaviour behaviour in Active()) Send(behaviour, "LateUpdate");
             GUI.Drawn.Clear();
             foreach (EventType type in new[] { EventType.Layout, EventType.Repaint }) {
