@@ -279,7 +279,7 @@ namespace Example
         {
             if (!(texture is Texture2D image)) return "none";
             Color32 centre = image.GetPixel(image.width / 2, image.height / 2);
-            return image.width + "x" + image.height + " #" + centre.r.ToString("X2") + centre.g.ToString("X2") + centre.b.ToString("X2") + centre.a.ToString("X2");
+            return (image.name != "" ? image.name + " " : "") + image.width + "x" + image.height + " #" + centre.r.ToString("X2") + centre.g.ToString("X2") + centre.b.ToString("X2") + centre.a.ToString("X2");
         }
 
         private static void ShowScreen()

@@ -26,7 +26,6 @@ public class Character : MonoBehaviour
     }
     public bool IsTamed() => m_nview && m_nview.IsValid() && m_nview.GetZDO().GetBool("tamed", false);
     public void SetTamed(bool tamed) { if (m_nview && m_nview.IsValid()) m_nview.GetZDO().Set("tamed", tamed); }
-    public float GetHealth() => m_health;
     public void SetHealth(float health) => m_health = health;
     public bool IsDead() => m_health <= 0f;
     public float GetRadius()

@@ -15,7 +15,7 @@ public class Ship : MonoBehaviour { }
 
 public class MessageHud : MonoBehaviour
 {
-    public enum MessageType { TopLeft = 1, Center = 2 }
+    public enum MessageType { Center = 2 }
     public static MessageHud instance;
     private void Awake() { instance = this; }
     public void ShowMessage(MessageType type, string text, int amount = 0, Sprite icon = null, bool fixAtlas = false) =>
@@ -33,7 +33,6 @@ public class TextInput : MonoBehaviour
         m_queuedSign = sign; m_charLimit = charLimit;
         Console.WriteLine("text input: " + Localization.instance.Localize(topic) + " (" + charLimit + " characters)");
     }
-    public static bool IsVisible() => instance && instance.m_queuedSign != null;
     /// <summary>The host's part: the player typed the text and pressed Enter.</summary>
     public bool OnEnter(string text)
     {
@@ -46,16 +45,12 @@ public class TextInput : MonoBehaviour
 
 public class Minimap : MonoBehaviour
 {
-    public enum PinType { Icon0, Icon1, Icon2, Icon3, Death, Bed, Icon4, Shout, None, Boss, Player }
+    public enum PinType { Icon0 }
 
     public class PinData
     {
-        public string m_name;
-        public PinType m_type;
         public Sprite m_icon;
         public Vector3 m_pos;
-        public bool m_save, m_checked;
-        public long m_ownerID;
         public Image m_iconElement;
     }
 
@@ -64,7 +59,7 @@ public class Minimap : MonoBehaviour
     private void Awake() { instance = this; }
     public PinData AddPin(Vector3 pos, PinType type, string name, bool save, bool isChecked, long ownerID, PlatformUserID author)
     {
-        var pin = new PinData { m_pos = pos, m_type = type, m_name = name, m_save = save, m_checked = isChecked, m_ownerID = ownerID };
+        var pin = new PinData { m_pos = pos };
         m_pins.Add(pin);
         return pin;
     }

@@ -31,7 +31,6 @@ public class ZDO
     private readonly Dictionary<string, object> values = new Dictionary<string, object>();
     private long owner = ZDOMan.GetSessionID();
     public ZDOID m_uid = new ZDOID(ZDOMan.GetSessionID(), ++nextId);
-    public long GetOwner() => owner;
     public void SetOwner(long uid) => owner = uid;
     public bool IsOwner() => owner == ZDOMan.GetSessionID();
     public void Set(string name, bool value) => values[name] = value;

@@ -90,7 +90,6 @@ public class Sadle : MonoBehaviour
 
 public class BaseAI : MonoBehaviour
 {
-    protected bool m_moving;
     protected Character Character => GetComponent<Character>();
     /// <summary>Only the client that owns the creature's ZDO runs its AI.</summary>
     private void Update()
@@ -100,8 +99,8 @@ public class BaseAI : MonoBehaviour
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual bool UpdateAI(float dt) => Character && !Character.IsDead();
-    public void StopMoving() => m_moving = false;
-    public bool IsMoving() => m_moving;
+    /// <summary>Movement is made step by step in UpdateAI, so nothing carries on once it is skipped.</summary>
+    public void StopMoving() { }
 }
 
 public class MonsterAI : BaseAI
@@ -117,14 +116,12 @@ public class MonsterAI : BaseAI
     protected override bool UpdateAI(float dt)
     {
         if (!base.UpdateAI(dt)) return false;
-        m_moving = false;
         if (!m_follow) return true;
         Vector3 offset = m_follow.transform.position - transform.position; offset.y = 0f;
         float distance = offset.magnitude;
         if (distance <= m_followDistance) return true;
         transform.position += offset / distance * Mathf.Min(m_speed * dt, distance - m_followDistance);
         transform.rotation = Quaternion.LookRotation(offset, Vector3.up);
-        m_moving = true;
         return true;
     }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+    public enum AnimatorControllerParameterType { Float = 1, Bool = 4, Trigger = 9 }
 
     public sealed class AnimatorControllerParameter
     {
@@ -24,11 +24,7 @@ namespace UnityEngine
         public static int StringToHash(string name) { unchecked { uint hash = 2166136261; foreach (char c in name) hash = (hash ^ c) * 16777619; return (int)hash; } }
         private bool Has(int id, AnimatorControllerParameterType type) => declared.Any(p => p.nameHash == id && p.type == type);
         public void SetFloat(int id, float value) { if (Has(id, AnimatorControllerParameterType.Float)) values[id] = value; }
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public float GetFloat(int id) => values.TryGetValue(id, out object value) ? (float)value : 0f;
         public void SetBool(int id, bool value) { if (Has(id, AnimatorControllerParameterType.Bool)) values[id] = value; }
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-        public bool GetBool(int id) => values.TryGetValue(id, out object value) && (bool)value;
         public void SetTrigger(string name) { int id = StringToHash(name); if (Has(id, AnimatorControllerParameterType.Trigger)) values[id] = true; }
     }
 }

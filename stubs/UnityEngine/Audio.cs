@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's audio: clips, mixer groups and an AudioSource whose PlayOneShot is
 // recorded and shown on standard output instead of being heard.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace UnityEngine
@@ -13,8 +12,6 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        /// <summary>Every clip played, in order.</summary>
-        public static readonly List<AudioClip> Played = new List<AudioClip>();
         public float volume = 1f, pitch = 1f, spatialBlend, dopplerLevel = 1f, reverbZoneMix = 1f;
         public bool playOnAwake = true, loop;
         public AudioClip clip;
@@ -22,7 +19,6 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip)
         {
             if (!clip) return;
-            Played.Add(clip);
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "sound: {0} (volume {1:F2})", clip.name, volume));
         }
     }

@@ -7,8 +7,8 @@ using StbImageSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureFormat { RGBA32 = 4 }
+    public enum FilterMode { Point, Bilinear }
     public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
@@ -23,7 +23,6 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         private Color32[] pixels;
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width; this.height = height; pixels = new Color32[width * height];
@@ -63,8 +62,7 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture };
     }
 
     public sealed class Font : Object
@@ -72,11 +70,11 @@ namespace UnityEngine
         public Font(string name) { this.name = name; }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, MiddleCenter = 4 }
+    public enum FontStyle { Normal, Bold }
     public enum TextClipping { Overflow, Clip }
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-    public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7, Layout = 8 }
+    public enum ScaleMode { StretchToFill, ScaleToFit = 2 }
+    public enum EventType { Repaint = 7, Layout = 8 }
 
     public sealed class GUIStyleState { public Color textColor = Color.white; }
 
@@ -114,7 +112,7 @@ namespace UnityEngine
         /// <summary>One drawing call of the frame: a texture or a label, with its rectangle and colour.</summary>
         public sealed class Record
         {
-            public Rect Rect; public Texture Texture; public string Text; public Color Color; public GUIStyle Style;
+            public Rect Rect; public Texture Texture; public string Text; public Color Color;
         }
         /// <summary>The calls of the last frame's repaint, in order.</summary>
         public static readonly List<Record> Drawn = new List<Record>();
@@ -128,7 +126,7 @@ namespace UnityEngine
         }
         public static void Label(Rect position, string text, GUIStyle style)
         {
-            if (Event.current.type == EventType.Repaint) Drawn.Add(new Record { Rect = position, Text = text, Color = color, Style = style });
+            if (Event.current.type == EventType.Repaint) Drawn.Add(new Record { Rect = position, Text = text, Color = color });
         }
     }
 
@@ -148,7 +146,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;

@@ -2,19 +2,13 @@
 // that the host gave FrameRunner for this frame.
 namespace UnityEngine
 {
-    public enum KeyCode
-    {
-        None, Escape, Return, Space, Tab, Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt
-    }
+    public enum KeyCode { None, Escape, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, E, LeftShift, RightShift, LeftAlt }
 
     public static class Input
     {
         public static bool GetKey(KeyCode key) => FrameRunner.Input.Held.Contains(key) || FrameRunner.Input.Pressed.Contains(key);
         public static bool GetKeyDown(KeyCode key) => FrameRunner.Input.Pressed.Contains(key);
         public static float GetAxisRaw(string axisName) => axisName == "Mouse X" ? FrameRunner.Input.MouseX : axisName == "Mouse Y" ? FrameRunner.Input.MouseY : 0f;
-        public static bool GetMouseButton(int button) => button == 0 && (FrameRunner.Input.ButtonHeld || FrameRunner.Input.ButtonDown);
         public static bool GetMouseButtonDown(int button) => button == 0 && FrameRunner.Input.ButtonDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && FrameRunner.Input.ButtonUp;
     }

@@ -20,7 +20,6 @@ namespace UnityEngine
         public Object() { All.Add(this); }
         public virtual string name { get => objectName; set => objectName = value ?? ""; }
         public int GetInstanceID() => id;
-        public override string ToString() => name;
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && !this;
         /// <summary>A destroyed object counts as null, as in the engine.</summary>
@@ -49,7 +48,6 @@ namespace UnityEngine
             foreach (Type type in types) if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
         }
         public GameObject gameObject => this;
-        public bool activeSelf => active;
         public bool activeInHierarchy => active && (!transform.parent || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => active = value;
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -62,7 +60,6 @@ namespace UnityEngine
         }
         private void Attach(Component component) { component.gameObject = this; components.Add(component); }
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -157,7 +154,7 @@ namespace UnityEngine
         public readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
         public readonly HashSet<KeyCode> Pressed = new HashSet<KeyCode>();
         public float MouseX, MouseY;
-        public bool ButtonDown, ButtonUp, ButtonHeld;
+        public bool ButtonDown, ButtonUp;
     }
 
     /// <summary>

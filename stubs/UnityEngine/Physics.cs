@@ -9,8 +9,7 @@ namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
-    [Flags]
-    public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+    public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
 
     public struct RaycastHit
     {
@@ -78,8 +77,7 @@ namespace UnityEngine
     public static class LayerMask
     {
         private static readonly Dictionary<string, int> Layers = new Dictionary<string, int> {
-            { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
-            { "character", 9 }, { "piece", 10 }, { "terrain", 11 }, { "static_solid", 15 }, { "vehicle", 28 } };
+            { "Default", 0 }, { "character", 9 }, { "piece", 10 }, { "terrain", 11 }, { "static_solid", 15 }, { "vehicle", 28 } };
         public static int NameToLayer(string layerName) => Layers.TryGetValue(layerName, out int layer) ? layer : -1;
         public static int GetMask(params string[] layerNames) { int mask = 0; foreach (string name in layerNames) { int layer = NameToLayer(name); if (layer >= 0) mask |= 1 << layer; } return mask; }
     }
