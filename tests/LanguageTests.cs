@@ -20,7 +20,6 @@ namespace Tests
             Assert.EndsWith("] 跟随\n[<color=yellow>Shift + E</color>] 交互菜单", Prompt("Chinese Simplified"));
             Assert.EndsWith("] Seguir\n[<color=yellow>Shift + E</color>] Menu de interação", Prompt("Portuguese (Brazil)"));
             Assert.Contains("message: Aproxime-se do seu animal", Run("key E LeftShift", "key Alpha5"));
-            Run("language English", "wait 1.1");
         }
     }
 }
