@@ -32,10 +32,10 @@ namespace Example
             { "Lox", (new Vector3(3f, 3.4f, 5f), new[] { "Cloudberry", "Barley" }) },
             { "Asksvin", (new Vector3(1.4f, 2f, 3f), new[] { "Vineberry", "Fiddleheadfern" }) },
             { "Moose", (new Vector3(1.6f, 2.2f, 2.8f), new[] { "Blueberries", "Turnip" }) } };
-        /// <summary>Deck size of each ship; its top is the deck.</summary>
-        private static readonly Dictionary<string, Vector3> Decks = new Dictionary<string, Vector3> {
-            { "Raft", new Vector3(2.4f, .5f, 3f) }, { "Karve", new Vector3(3f, .6f, 7f) },
-            { "VikingShip", new Vector3(4.5f, .7f, 14f) }, { "VikingShip_Ashlands", new Vector3(6f, .8f, 18f) } };
+        /// <summary>Deck size of each ship, and the height of its top, the deck.</summary>
+        private static readonly Dictionary<string, (Vector3 Size, float Top)> Decks = new Dictionary<string, (Vector3, float)> {
+            { "Raft", (new Vector3(2.4f, .5f, 3f), .55f) }, { "Karve", (new Vector3(3f, .6f, 7f), .7f) },
+            { "VikingShip", (new Vector3(4.5f, .7f, 14f), .8f) }, { "VikingShip_Ashlands", (new Vector3(6f, .8f, 18f), 1f) } };
         private static readonly int Solid = LayerMask.GetMask("Default", "terrain", "piece", "static_solid", "vehicle");
 
         public readonly Player Player;
@@ -113,14 +113,14 @@ namespace Example
                 switch (words[0].ToLowerInvariant()) {
                     case "spawn": Spawn(args[0], Number(args[1]), Number(args[2]), !args.Contains("wild"), args.Contains("pregnant")); break;
                     case "ship": AddShip(args[0], Number(args[1]), Number(args[2])); break;
-                    case "walk": Player.transform.position = Ground(Number(args[0]), Number(args[1])); Step(new FrameInput()); break;
+                    case "walk": Player.transform.position = Ground(Number(args[0]), Number(args[1])); FrameRunner.Step(); break;
                     case "aim": Aim(args); break;
                     case "give": Give(args[0], args.Length > 1 ? int.Parse(args[1], Invariant) : 1); break;
                     case "key": Key(args); break;
-                    case "mouse": { FrameInput input = new FrameInput { MouseX = Number(args[0]), MouseY = Number(args[1]) }; Step(input); break; }
-                    case "click": Step(new FrameInput { ButtonDown = true }); Step(new FrameInput { ButtonUp = true }); break;
-                    case "type": if (!TextInput.instance.OnEnter(line.Substring(line.IndexOf(' ') + 1))) Console.WriteLine("no text input is open"); Step(new FrameInput()); break;
-                    case "language": Localization.instance.SetLanguage(line.Substring(line.IndexOf(' ') + 1)); Step(new FrameInput()); break;
+                    case "mouse": FrameRunner.Step(new FrameInput { MouseX = Number(args[0]), MouseY = Number(args[1]) }); break;
+                    case "click": FrameRunner.Step(new FrameInput { ButtonDown = true }); FrameRunner.Step(new FrameInput { ButtonUp = true }); break;
+                    case "type": if (!TextInput.instance.OnEnter(line.Substring(line.IndexOf(' ') + 1))) Console.WriteLine("no text input is open"); FrameRunner.Step(); break;
+                    case "language": Localization.instance.SetLanguage(line.Substring(line.IndexOf(' ') + 1)); FrameRunner.Step(); break;
                     case "wait": Wait(Number(args[0])); break;
                     case "hover": Hover(); break;
                     case "show": Show(); break;
@@ -132,9 +132,7 @@ namespace Example
             }
         }
 
-        public void Wait(float seconds) { for (int frame = 0; frame < Mathf.RoundToInt(seconds * 30f); frame++) Step(new FrameInput()); }
-
-        private static void Step(FrameInput input) => FrameRunner.Step(input);
+        public void Wait(float seconds) { for (int frame = Mathf.RoundToInt(seconds / FrameRunner.FrameTime); frame > 0; frame--) FrameRunner.Step(); }
 
         private static float Number(string text) => float.Parse(text, Invariant);
 
@@ -180,14 +178,13 @@ namespace Example
             }
             creature.SetTamed(tamed);
             if (pregnant) procreation.MakePregnant();
-            Step(new FrameInput());
+            FrameRunner.Step();
             return creature;
         }
 
         private void AddShip(string prefab, float x, float z)
         {
-            Vector3 deck = Decks.TryGetValue(prefab, out Vector3 size) ? size : new Vector3(3f, .6f, 6f);
-            float top = prefab == "Raft" ? .55f : prefab == "Karve" ? .7f : prefab == "VikingShip" ? .8f : prefab == "VikingShip_Ashlands" ? 1f : .7f;
+            (Vector3 deck, float top) = Decks.TryGetValue(prefab, out var known) ? known : (new Vector3(3f, .6f, 6f), .7f);
             GameObject go = new GameObject(prefab + "(Clone)") { layer = LayerMask.NameToLayer("vehicle") };
             go.transform.position = new Vector3(x, 0f, z);
             go.AddComponent<ZNetView>();
@@ -199,7 +196,7 @@ namespace Example
             GameObject mast = new GameObject("mast");
             mast.transform.SetParent(go.transform, false);
             mast.transform.localPosition = new Vector3(0f, top, deck.z * .1f);
-            Step(new FrameInput());
+            FrameRunner.Step();
         }
 
         private void Aim(string[] args)
@@ -213,7 +210,7 @@ namespace Example
                 target = creature.GetComponentInChildren<Collider>().bounds.center;
             }
             Player.SetLookDir(target - Player.m_eye.position);
-            Step(new FrameInput());
+            FrameRunner.Step();
         }
 
         private void Give(string prefab, int count)
@@ -221,7 +218,7 @@ namespace Example
             ItemDrop.ItemData item = NewItem(prefab, count);
             if (item == null) Console.WriteLine("unknown item: " + prefab);
             else if (!Player.GetInventory().AddItem(item)) Console.WriteLine("inventory full");
-            Step(new FrameInput());
+            FrameRunner.Step();
         }
 
         /// <summary>Presses the first key for one frame while the others are held.</summary>
@@ -231,7 +228,7 @@ namespace Example
             FrameInput input = new FrameInput();
             input.Pressed.Add(keys[0]);
             foreach (KeyCode key in keys.Skip(1)) input.Held.Add(key);
-            Step(input);
+            FrameRunner.Step(input);
         }
 
         private void Hover()
@@ -241,12 +238,13 @@ namespace Example
             Console.WriteLine("hover: " + (tameable ? tameable.GetHoverText().Replace("\n", "\n       ") : hovered ? hovered.name : "nothing"));
         }
 
-        private static string Contents(Inventory inventory) =>
-            string.Join(", ", inventory.GetAllItems().Select(item => (item.m_dropPrefab ? item.m_dropPrefab.name : item.m_shared.m_name) + " x" + item.m_stack));
+        private static string ItemName(ItemDrop.ItemData item) => item.m_dropPrefab ? item.m_dropPrefab.name : item.m_shared.m_name;
+
+        private static string Contents(Inventory inventory) => string.Join(", ", inventory.GetAllItems().Select(item => ItemName(item) + " x" + item.m_stack));
 
         private void Show()
         {
-            Console.WriteLine("player at " + Player.transform.position + ", hand: " + (Player.m_rightItem != null ? "Club" : "empty")
+            Console.WriteLine("player at " + Player.transform.position + ", hand: " + (Player.m_rightItem != null ? ItemName(Player.m_rightItem) : "empty")
                 + ", inventory: " + (Player.GetInventory().GetAllItems().Count == 0 ? "empty" : Contents(Player.GetInventory()))
                 + ", game menu: " + (Menu.IsVisible() ? "open" : "closed") + ", cursor: " + Cursor.lockState + (Cursor.visible ? " visible" : " hidden"));
             foreach (Transform bone in Player.GetComponentsInChildren<Transform>(true).Where(t => t.parent && t.parent.name == "RightHand"))

@@ -10,6 +10,7 @@ using UnityEngine;
 public class Character : MonoBehaviour
 {
     private static readonly List<Character> s_characters = new List<Character>();
+    private static readonly int s_solidMask = LayerMask.GetMask("Default", "terrain", "piece", "static_solid", "vehicle");
     public string m_name = "";
     private float m_health = 100f;
     protected ZNetView m_nview;
@@ -38,7 +39,7 @@ public class Character : MonoBehaviour
     /// <summary>Something solid lies within .2 m below the feet.</summary>
     public bool IsOnGround()
     {
-        foreach (RaycastHit hit in Physics.RaycastAll(transform.position + Vector3.up * .3f, Vector3.down, .5f, LayerMask.GetMask("Default", "terrain", "piece", "static_solid", "vehicle"), QueryTriggerInteraction.Ignore))
+        foreach (RaycastHit hit in Physics.RaycastAll(transform.position + Vector3.up * .3f, Vector3.down, .5f, s_solidMask, QueryTriggerInteraction.Ignore))
             if (!hit.collider.transform.IsChildOf(transform)) return true;
         return false;
     }

@@ -175,7 +175,7 @@ namespace UnityEngine
             Input = input ?? new FrameInput();
             foreach (MonoBehaviour behaviour in Active()) Send(behaviour, "Update");
             foreach (Coroutine routine in Routines.ToArray())
-                if (routine.StartFrame < Time.frameCount && routine.Owner && routine.Owner.isActiveAndEnabled && Routines.Contains(routine) && !Resume(routine)) Routines.Remove(routine);
+                if (routine.StartFrame < Time.frameCount && routine.Owner && routine.Owner.isActiveAndEnabled && !Resume(routine)) Routines.Remove(routine);
             foreach (MonoBehaviour behaviour in Active()) Send(behaviour, "LateUpdate");
             GUI.Drawn.Clear();
             foreach (EventType type in new[] { EventType.Layout, EventType.Repaint }) {
