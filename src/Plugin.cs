@@ -523,14 +523,14 @@ namespace PerfectPetTransit
                 System.Collections.Generic.List<string> prompt = new System.Collections.Generic.List<string>();
                 foreach (string line in original)
                 {
-                    // Any line mentioning Shift or Alt, or one of the listed Russian command
-                    // words, is dropped.
-                    if (line.IndexOf("Shift", System.StringComparison.OrdinalIgnoreCase) >= 0
+                    // Any key-hint line (one with a [ ]) mentioning Shift or Alt, or one of the
+                    // listed Russian command words, is dropped; the name line is kept.
+                    if (line.IndexOf('[') >= 0 && (line.IndexOf("Shift", System.StringComparison.OrdinalIgnoreCase) >= 0
                         || line.IndexOf("Alt", System.StringComparison.OrdinalIgnoreCase) >= 0
                         || line.IndexOf("Посадить", System.StringComparison.OrdinalIgnoreCase) >= 0
                         || line.IndexOf("Высадить", System.StringComparison.OrdinalIgnoreCase) >= 0
                         || line.IndexOf("Следовать", System.StringComparison.OrdinalIgnoreCase) >= 0
-                        || line.IndexOf("Оставаться", System.StringComparison.OrdinalIgnoreCase) >= 0) continue;
+                        || line.IndexOf("Оставаться", System.StringComparison.OrdinalIgnoreCase) >= 0)) continue;
                     // Together with the removal below, this keeps only the first line that
                     // survives the filter, unless that line contains [E]. Every [E] line is
                     // replaced by the prompts appended below.

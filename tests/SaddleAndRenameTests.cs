@@ -28,9 +28,12 @@ namespace Tests
             Run("spawn Wolf 0 3", "key E LeftShift");
             Assert.DoesNotContain("text input", Run("key Alpha2"));
             Assert.Contains("text input: Rename (20 characters)", Run("wait 0.034"));
-            Run("type Fang", "key E LeftShift");
-            Assert.Contains("Fang", GUI.Drawn.Select(record => record.Text));
-            Assert.Equal("Fang", Pet("Wolf").GetHoverName());
+            Run("type Walter", "key E LeftShift");
+            Assert.Contains("Walter", GUI.Drawn.Select(record => record.Text));
+            Assert.Equal("Walter", Pet("Wolf").GetHoverName());
+            // A name holding "alt" is no key hint: the hover text keeps it.
+            Run("key Escape");
+            Assert.StartsWith("Walter ( Tame", Pet("Wolf").GetComponent<Tameable>().GetHoverText());
         }
     }
 }
