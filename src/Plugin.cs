@@ -415,7 +415,7 @@ namespace PerfectPetTransit
             ZNetView view = feedingPlayer.GetComponent<ZNetView>();
             if (view && view.IsValid() && view.IsOwner()) view.GetZDO().Set(FeedStartKey, 0L);
         }
-        private static IEnumerable<HandFeedPose> GetComponentsInSceneFeedPoses() {
+        private static IEnumerable<HandFeedPose> PlayerFeedPoses() {
             foreach (Player player in Player.GetAllPlayers()) {
                 if (!player) continue;
                 HandFeedPose pose = player.GetComponent<HandFeedPose>();
@@ -1006,7 +1006,7 @@ namespace PerfectPetTransit
             ReleasePetInteractionHold();
             CancelHandFeed();
             if (wheelSound) Destroy(wheelSound);
-            foreach (HandFeedPose feedPose in GetComponentsInSceneFeedPoses())
+            foreach (HandFeedPose feedPose in PlayerFeedPoses())
                 if (feedPose) Destroy(feedPose);
             harmony?.UnpatchSelf();
             // The key lists are copied because releasing removes entries from the dictionaries.
@@ -1187,7 +1187,7 @@ namespace PerfectPetTransit
                         // Stream.Read may return fewer bytes than asked, so this loops until the
                         // buffer is full. A read of zero before that throws EndOfStreamException,
                         // which the catch below logs.
-                        for (int offset = 0, read; offset < bytes.Length; offset += read) read = stream.Read(bytes, offset, bytes.Length - offset) is int count_ && count_ > 0 ? count_ : throw new EndOfStreamException();
+                        for (int offset = 0, read; offset < bytes.Length; offset += read) read = stream.Read(bytes, offset, bytes.Length - offset) is int chunk && chunk > 0 ? chunk : throw new EndOfStreamException();
                         if (!source.LoadImage(bytes)) throw new InvalidDataException();
                     }
                     Color[] artPixels = new Color[760 * 760];
@@ -1223,7 +1223,7 @@ namespace PerfectPetTransit
                         int row = (int)Mathf.Clamp(radius, 145f, 374f); float seam = 0f, weight = 0f;
                         // Seam angles are averaged over seven neighbouring radii to smooth noise
                         // in the per-row search.
-                        for (int sample = -3; sample <= 3; sample++) { int source_row = Math.Max(145, Math.Min(374, row + sample)); seam += angle < 0 ? leftSeam[source_row] : rightSeam[source_row]; weight++; }
+                        for (int sample = -3; sample <= 3; sample++) { int sourceRow = Math.Max(145, Math.Min(374, row + sample)); seam += angle < 0 ? leftSeam[sourceRow] : rightSeam[sourceRow]; weight++; }
                         // Stretches the output slice's half-width onto the measured seam. One
                         // source slice thus fills a 36° slice in the five-way wheel and a 30°
                         // slice in the six-way wheel.
@@ -1391,12 +1391,12 @@ namespace PerfectPetTransit
             if (!ZNetScene.instance) return;
             // This runs every frame, not every .1 s, so attached pets stay idle and their ropes
             // track the moving ship.
-            foreach (KeyValuePair<ZDOID, Attachment> a in attachments) {
-                Rigidbody body = a.Value.Body; if (!body) continue;
+            foreach (KeyValuePair<ZDOID, Attachment> entry in attachments) {
+                Rigidbody body = entry.Value.Body; if (!body) continue;
                 Character pet = body.GetComponent<Character>();
                 if (pet) {
                     ForceIdle(pet); ZNetView view = pet.GetComponent<ZNetView>();
-                    if (view && view.IsValid() && a.Value.Ship) DrawRope(view.GetZDO().m_uid, a.Value.Ship, pet);
+                    if (view && view.IsValid() && entry.Value.Ship) DrawRope(view.GetZDO().m_uid, entry.Value.Ship, pet);
                 }
             }
         }
@@ -1424,7 +1424,7 @@ namespace PerfectPetTransit
                 if (values.TryGetValue(hash, out type) && type == AnimatorControllerParameterType.Bool) animator.SetBool(hash, false);
             }
         }
-        private void ToggleLookingAt() { Player p = Player.m_localPlayer; Camera c = Camera.main; if (!p || !c) return; TogglePet(FindTargetPet(p, c)); }
+        private void ToggleLookingAt() { Player player = Player.m_localPlayer; Camera camera = Camera.main; if (!player || !camera) return; TogglePet(FindTargetPet(player, camera)); }
         /// <summary>
         /// Disembarks a boarded pet, or boards the nearest listed ship. Ownership is requested
         /// first because both branches write the pet's ZDO.
@@ -1453,7 +1453,7 @@ namespace PerfectPetTransit
             ZNetView shipView = ship.GetComponent<ZNetView>(); if (!shipView || !shipView.IsValid()) return;
             ZDOID boardId = shipView.GetZDO().m_uid; int weight = 0, speciesCount = 0;
             foreach (Character passenger in Character.GetAllCharacters()) {
-                ZNetView view2 = passenger.GetComponent<ZNetView>(); if (!view2 || !view2.IsValid() || view2 == view || !view2.GetZDO().GetZDOID(ShipKey).Equals(boardId)) continue;
+                ZNetView passengerView = passenger.GetComponent<ZNetView>(); if (!passengerView || !passengerView.IsValid() || passengerView == view || !passengerView.GetZDO().GetZDOID(ShipKey).Equals(boardId)) continue;
                 string other = PrefabName(passenger.gameObject); weight += Math.Max(0, Weight(other)); if (other == species) speciesCount++;
             }
             // Passengers are counted by their ShipKey, excluding this pet. Worked on a VikingShip
@@ -1528,19 +1528,19 @@ namespace PerfectPetTransit
             }
             Collider[] colliders = ship.GetComponentsInChildren<Collider>(true);
             // Each row and side also tries a 5×5 grid of shifts up to .6 m.
-            float[] lateralOffsets = { 0f, -.3f, .3f, -.6f, .6f };
+            float[] seatShifts = { 0f, -.3f, .3f, -.6f, .6f };
             Vector3 fallback = Vector3.zero; bool fallbackFound = false;
             foreach (float fore in layout.Rows)
                 foreach (float side in new[] { -1f, 1f })
-                    foreach (float lateralOffset in lateralOffsets)
-                        foreach (float foreOffset in lateralOffsets) {
+                    foreach (float lateralOffset in seatShifts)
+                        foreach (float foreOffset in seatShifts) {
                             float localX = side * (layout.Side + lateralOffset), localZ = fore + foreOffset;
                             if (new Vector2(localX, localZ).magnitude < radius) continue;
                             // Stays true only while the candidate is at least Spacing away from
                             // every taken seat.
-                            bool collides = true;
-                            foreach (Vector3 seat in existing) if (Vector2.Distance(new Vector2(localX, localZ), new Vector2(seat.x, seat.z)) < layout.Spacing) { collides = false; break; }
-                            if (!collides) continue;
+                            bool free = true;
+                            foreach (Vector3 seat in existing) if (Vector2.Distance(new Vector2(localX, localZ), new Vector2(seat.x, seat.z)) < layout.Spacing) { free = false; break; }
+                            if (!free) continue;
                             // Estimated deck height per ship type, used only when no collider is
                             // hit.
                             float y = shipName == "Raft" ? .55f : shipName == "Karve" ? .7f : shipName == "VikingShip" ? .8f : 1f;
@@ -1588,7 +1588,7 @@ namespace PerfectPetTransit
         /// Returns the nearest listed ship within 10 m, because 100 is compared with the squared
         /// distance.
         /// </summary>
-        private static Ship FindShip(Vector3 position) { Ship best = null; float bestDistance = 100f; foreach (Ship ship in FindObjectsOfType<Ship>()) { string name = PrefabName(ship.gameObject); if (!Capacities.ContainsKey(name)) continue; float d = (ship.transform.position - position).sqrMagnitude; if (d < bestDistance) { best = ship; bestDistance = d; } } return best; }
+        private static Ship FindShip(Vector3 position) { Ship best = null; float bestDistance = 100f; foreach (Ship ship in FindObjectsOfType<Ship>()) { string name = PrefabName(ship.gameObject); if (!Capacities.ContainsKey(name)) continue; float distance = (ship.transform.position - position).sqrMagnitude; if (distance < bestDistance) { best = ship; bestDistance = distance; } } return best; }
         private sealed class Attachment { public Transform PreviousParent; public Rigidbody Body; public bool WasKinematic, HadGravity; public RigidbodyConstraints PreviousConstraints; public Ship Ship; }
         private sealed class ColliderPair { public Collider Pet, Ship; }
         private readonly Dictionary<ZDOID, Attachment> attachments = new Dictionary<ZDOID, Attachment>();
@@ -1701,7 +1701,7 @@ namespace PerfectPetTransit
                 }
             return false;
         }
-        private void ToggleFollowLookingAt() { Player p = Player.m_localPlayer; Camera c = Camera.main; if (!p || !c) return; Character a = FindTargetPet(p, c); if (!a || !a.IsTamed() || Weight(PrefabName(a.gameObject)) < 0) { MessageHud.instance?.ShowMessage(MessageHud.MessageType.Center, Tr("Наведитесь на приручённого питомца"), 0, null, false); return; } ZNetView view = a.GetComponent<ZNetView>(); if (!view || !view.IsValid()) return; SetFollow(a, !view.GetZDO().GetBool(FollowKey, false)); }
+        private void ToggleFollowLookingAt() { Player player = Player.m_localPlayer; Camera camera = Camera.main; if (!player || !camera) return; Character animal = FindTargetPet(player, camera); if (!animal || !animal.IsTamed() || Weight(PrefabName(animal.gameObject)) < 0) { MessageHud.instance?.ShowMessage(MessageHud.MessageType.Center, Tr("Наведитесь на приручённого питомца"), 0, null, false); return; } ZNetView view = animal.GetComponent<ZNetView>(); if (!view || !view.IsValid()) return; SetFollow(animal, !view.GetZDO().GetBool(FollowKey, false)); }
         /// <summary>
         /// Stored on the pet's ZDO: which player holds it, and until which network tick.
         /// </summary>
