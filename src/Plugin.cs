@@ -519,27 +519,26 @@ namespace PerfectPetTransit
                 if (!pet || !pet.IsTamed() || Plugin.Weight(Plugin.PrefabName(pet.gameObject)) < 0) return;
                 // Replace vanilla/other-mod Tameable prompts so Perfect Pet
                 // Transit owns the exclusive boar stroke and mount prompts.
-                string[] original = (__result ?? "").Split('\n');
-                System.Collections.Generic.List<string> prompt = new System.Collections.Generic.List<string>();
-                foreach (string line in original)
+                List<string> prompt = new List<string>();
+                foreach (string line in (__result ?? "").Split('\n'))
                 {
                     // Any key-hint line (one with a [ ]) mentioning Shift or Alt, or one of the
                     // listed Russian command words, is dropped; the name line is kept.
-                    if (line.IndexOf('[') >= 0 && (line.IndexOf("Shift", System.StringComparison.OrdinalIgnoreCase) >= 0
-                        || line.IndexOf("Alt", System.StringComparison.OrdinalIgnoreCase) >= 0
-                        || line.IndexOf("Посадить", System.StringComparison.OrdinalIgnoreCase) >= 0
-                        || line.IndexOf("Высадить", System.StringComparison.OrdinalIgnoreCase) >= 0
-                        || line.IndexOf("Следовать", System.StringComparison.OrdinalIgnoreCase) >= 0
-                        || line.IndexOf("Оставаться", System.StringComparison.OrdinalIgnoreCase) >= 0)) continue;
+                    if (line.IndexOf('[') >= 0 && (line.IndexOf("Shift", StringComparison.OrdinalIgnoreCase) >= 0
+                        || line.IndexOf("Alt", StringComparison.OrdinalIgnoreCase) >= 0
+                        || line.IndexOf("Посадить", StringComparison.OrdinalIgnoreCase) >= 0
+                        || line.IndexOf("Высадить", StringComparison.OrdinalIgnoreCase) >= 0
+                        || line.IndexOf("Следовать", StringComparison.OrdinalIgnoreCase) >= 0
+                        || line.IndexOf("Оставаться", StringComparison.OrdinalIgnoreCase) >= 0)) continue;
                     // Together with the removal below, this keeps only the first line that
                     // survives the filter, unless that line contains [E]. Every [E] line is
                     // replaced by the prompts appended below.
-                    if (line.IndexOf("[E]", System.StringComparison.OrdinalIgnoreCase) >= 0 || prompt.Count == 0) prompt.Add(line);
+                    if (line.IndexOf("[E]", StringComparison.OrdinalIgnoreCase) >= 0 || prompt.Count == 0) prompt.Add(line);
                 }
                 // An empty result falls back to the prefab name; this happens before [E] lines are
                 // removed.
                 if (prompt.Count == 0) prompt.Add(Plugin.PrefabName(pet.gameObject));
-                prompt.RemoveAll(line => line.IndexOf("[E]", System.StringComparison.OrdinalIgnoreCase) >= 0);
+                prompt.RemoveAll(line => line.IndexOf("[E]", StringComparison.OrdinalIgnoreCase) >= 0);
                 ZNetView view = pet.GetComponent<ZNetView>();
                 bool following = view && view.IsValid() && view.GetZDO().GetBool(Plugin.FollowKey, false);
                 // Boars show Pet because TameableInteractPatch leaves their E press to the game.
@@ -685,7 +684,8 @@ namespace PerfectPetTransit
                 // change safely. Its reflection failures remain explicitly logged.
                 StartCoroutine(OpenNativeRenameNextFrame(animal)); return;
             }
-            if (sector == (wheelCount == 6 ? 2 : 2)) { ClosePetMenu(); return; }
+            // Close is slot 2 on both wheels.
+            if (sector == 2) { ClosePetMenu(); return; }
             // Ship slot. TogglePet runs before ClosePetMenu because it needs menuPet.
             if (sector == (wheelCount == 6 ? 4 : 3)) { TogglePet(menuPet); ClosePetMenu(); }
         }
@@ -802,10 +802,7 @@ namespace PerfectPetTransit
             if (!pet) return "";
             bool hungry = false, known = false;
             try {
-                Tameable tameable = pet.GetComponent<Tameable>();
-                MonsterAI monsterAI = pet.GetComponent<MonsterAI>();
-                object[] candidates = { tameable, monsterAI };
-                foreach (object candidate in candidates) {
+                foreach (object candidate in new object[] { pet.GetComponent<Tameable>(), pet.GetComponent<MonsterAI>() }) {
                     if (candidate == null) continue;
                     MethodInfo isHungry = candidate.GetType().GetMethod("IsHungry", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
                     if (isHungry == null || isHungry.ReturnType != typeof(bool)) continue;
@@ -938,8 +935,7 @@ namespace PerfectPetTransit
             }
             // Hovering a slice replaces the pet portrait, name and status with that slice's label.
             if (selected >= 0 && selected < wheelLabels.Length) {
-                string label = wheelLabels[selected];
-                GUI.Label(new Rect(center.x - 116, center.y - 66, 232, 132), label, cachedWheelActionStyle);
+                GUI.Label(new Rect(center.x - 116, center.y - 66, 232, 132), wheelLabels[selected], cachedWheelActionStyle);
             } else {
                 Sprite petIcon;
                 if (petIcons.TryGetValue(PrefabName(menuPet.gameObject), out petIcon) && petIcon && petIcon.texture)
@@ -1132,7 +1128,7 @@ namespace PerfectPetTransit
         /// Straight left is 270°, giving (270+36)/72 = 4.25, sector 4. From 324° upward the result
         /// wraps, since 5 % 5 = 0. Callers in GUI space pass -y so that up stays positive.
         /// </summary>
-        private static int RadialSector(float x, float up, int count) { return Mathf.FloorToInt((Mathf.Repeat(Mathf.Atan2(x, up) * 57.29578f, 360f) + 180f / count) / (360f / count)) % count; }
+        private static int RadialSector(float x, float up, int count) { return Mathf.FloorToInt((Mathf.Repeat(Mathf.Atan2(x, up) * Mathf.Rad2Deg, 360f) + 180f / count) / (360f / count)) % count; }
         private float[] sectorHover = new float[6];
         private int radialAnimationFrame = -1;
         private readonly HoverSoundGate wheelSoundGate = new HoverSoundGate();
@@ -1304,8 +1300,8 @@ namespace PerfectPetTransit
             if (wheelSoundClip) return;
             // Borrow the clip of a native ButtonSfx prefab, preferring
             // save/compendium/menu buttons.
-            ButtonSfx[] controls = Resources.FindObjectsOfTypeAll<ButtonSfx>(); ButtonSfx button = null; int best = -1;
-            foreach (ButtonSfx candidate in controls) if (candidate && candidate.m_sfxPrefab) {
+            ButtonSfx button = null; int best = -1;
+            foreach (ButtonSfx candidate in Resources.FindObjectsOfTypeAll<ButtonSfx>()) if (candidate && candidate.m_sfxPrefab) {
                     string path = candidate.name; for (Transform parent = candidate.transform.parent; parent; parent = parent.parent) path += "/" + parent.name; path = path.ToLowerInvariant();
                     // Prefers buttons whose object path mentions save, then compendium, then
                     // inventory or menu; any other button scores 1.
